@@ -335,7 +335,14 @@ namespace WME
 
 			inputDir = cdir;
 
-			string ProgramFilesPath = @"C:\Program Files\Windows Media Components\Encoder\";
+			// The encoder folder holds the page templates. Like the other folders it is stored
+			// without a trailing separator.
+			string ProgramFilesPath;
+			RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
+			{
+				ProgramFilesPath = Convert.ToString(regSub.GetValue("encoderDir", @"C:\Program Files\Windows Media Components\Encoder")) + "\\";
+			}
 
 			if (this.compressionTrigger.Checked == true)
 			{
@@ -582,10 +589,10 @@ namespace WME
 						foreach (string TempDirForEach in ST_MpgList1)
 						{
 							string htmlFileName = TempDirForEach.Remove(TempDirForEach.Length -inputExtension.Length, inputExtension.Length);
-							// LastIndexOf keeps the backslash, so tempJobFile has the same
-							// leading-backslash form used above.
-							tempJobFile = htmlFileName.Remove(0, htmlFileName.LastIndexOf(@"\"));
-							saveTVDir = TempDirForEach.Remove(TempDirForEach.LastIndexOf(@"\"), TempDirForEach.Length - TempDirForEach.LastIndexOf(@"\"));
+							// LastIndexOf keeps the separator, so tempJobFile has the same
+							// leading-separator form used above.
+							tempJobFile = htmlFileName.Remove(0, htmlFileName.LastIndexOf(Path.DirectorySeparatorChar));
+							saveTVDir = TempDirForEach.Remove(TempDirForEach.LastIndexOf(Path.DirectorySeparatorChar), TempDirForEach.Length - TempDirForEach.LastIndexOf(Path.DirectorySeparatorChar));
 							if (File.Exists(idir + tempJobFile + ".mpg.xml"))
 							{
 								GetXmlData(ref Creator, ref TVEpisode, idir, tempJobFile);
@@ -632,7 +639,7 @@ namespace WME
 							foreach (string TempDirForEach in ST_MpgList1)
 							{
 								string htmlFileName = TempDirForEach.Remove(TempDirForEach.Length -inputExtension.Length, inputExtension.Length);
-								tempJobFile = htmlFileName.Remove(0, htmlFileName.LastIndexOf(@"\"));
+								tempJobFile = htmlFileName.Remove(0, htmlFileName.LastIndexOf(Path.DirectorySeparatorChar));
 								shortDir = htmlFileName.Remove(htmlFileName.Length - tempJobFile.Length, tempJobFile.Length);
 								if (!shortDir.EndsWith("_vti_cnf"))
 								{
@@ -877,8 +884,12 @@ namespace WME
 
 		private void notifyIcon1_DoubleClick(object sender, System.EventArgs e)
 		{
+			// Under Mono, showing the window raises Resize while it is still minimized, and
+			// wme_Resize would hide it again, so it is left out until the window is restored.
+			this.Resize -= new System.EventHandler(this.wme_Resize);
 			this.Show();
 			this.WindowState = FormWindowState.Normal;
+			this.Resize += new System.EventHandler(this.wme_Resize);
 		}
 
 		private void btn_QuickHelp_Click(object sender, System.EventArgs e)
