@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
-using WME;
 using Xunit;
 
 namespace WME.Tests

@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using WME;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
