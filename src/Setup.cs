@@ -32,7 +32,7 @@ namespace WME
 			InitializeComponent();
 
 			// The defaults are the ones GetFileDirs uses when nothing is stored.
-			RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
 			{
 				inDir.Text = Convert.ToString(regSub.GetValue("inDir", "R:\\TV"));
@@ -203,9 +203,9 @@ namespace WME
 			//
 			//Save folders, then mark first-run setup as done
 			//
-			RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software");
 			// Folders are stored without a trailing separator, because the main window joins
 			// them with one.
+			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
 			{
 				regSub.SetValue("inDir", inDir.Text.TrimEnd('\\', '/'));

@@ -315,6 +315,8 @@ namespace WME
 			}
 
 			ArrayList ST_MpgList1 = new ArrayList();
+			// Jobs that are in the log. Only their job xml files are deleted at the end.
+			ArrayList doneJobs = new ArrayList();
 			string	 ST_Wmv_Name;
 			string   ST_Wmv_Dir;
 			string tempJobFile;
@@ -338,7 +340,7 @@ namespace WME
 			// The encoder folder holds the page templates. Like the other folders it is stored
 			// without a trailing separator.
 			string ProgramFilesPath;
-			RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
 			{
 				ProgramFilesPath = Convert.ToString(regSub.GetValue("encoderDir", @"C:\Program Files\Windows Media Components\Encoder")) + "\\";
@@ -388,6 +390,7 @@ namespace WME
 							if (logLine == tempJobFile + ".wmv")
 							{
 								bOK = true;
+								doneJobs.Add(wmes);
 							}
 						}
 					}
@@ -414,9 +417,8 @@ namespace WME
 						AppendTextBox("Trimming file...");
 						ProcessStartInfo startInfo = new ProcessStartInfo(@"c:\windows\system32\cscript.exe");
 						startInfo.WindowStyle = ProcessWindowStyle.Hidden;
-						Process process = Process.Start(startInfo);
 						startInfo.Arguments = videoReDoCommand;
-						process = Process.Start(startInfo);
+						Process process = Process.Start(startInfo);
 						process.WaitForExit();
 					    if (!process.HasExited)
 					    {
@@ -455,9 +457,8 @@ namespace WME
 						"\" -loadprofile \"" + ProgramFilesPath + "tvshows.prx\"";
 					ProcessStartInfo startInfo = new ProcessStartInfo(@"c:\windows\system32\cscript.exe");
 					startInfo.WindowStyle = ProcessWindowStyle.Hidden;
-					Process process = Process.Start(startInfo);
 					startInfo.Arguments = commandLine;
-					process = Process.Start(startInfo);
+					Process process = Process.Start(startInfo);
 					AppendTextBox("Process Priority = " + process.PriorityClass);
 					process.WaitForExit();
 					if (!process.HasExited)
@@ -468,13 +469,17 @@ namespace WME
 							process.Kill();
 					}
 
-					// The log entry is written only after the encoder exits, so a job counts as
-					// done once its output has been produced.
-					bProcessed = true;
-					StreamWriter logFile;
-					using (logFile = new StreamWriter(strLogFile, true))
+					// The log entry is written only after the encoder exits with success and its
+					// output exists, so a failed job is tried again on the next run.
+					if ((process.ExitCode == 0) && File.Exists(ST_Wmv_Name))
 					{
-						logFile.WriteLine(tempJobFile + ".wmv");
+						bProcessed = true;
+						doneJobs.Add(wmes);
+						StreamWriter logFile;
+						using (logFile = new StreamWriter(strLogFile, true))
+						{
+							logFile.WriteLine(tempJobFile + ".wmv");
+						}
 					}
 				}
 				else
@@ -675,12 +680,13 @@ namespace WME
 				if (this.compressionTrigger.Checked == true)
 				{
 					// Job xml files are deleted only after all pages have been written, because
-					// those pages read show titles from them.
+					// those pages read show titles from them. Jobs not encoded yet keep theirs.
 					scanPattern = ".mpg.xml";
 					GetDirs(ref ST_MpgList1, cdir, "*" + scanPattern, 0);
 					foreach (string wmes in ST_MpgList1)
 					{
-						File.Delete(wmes);
+						if (doneJobs.Contains(wmes))
+							File.Delete(wmes);
 					}
 					ST_MpgList1.Clear();
 				}
@@ -746,9 +752,9 @@ namespace WME
 			//
 			//Save current settings
 			//
-			RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software");
 			// Flags are stored as "True"/"False" strings, which is the form GetSettings parses
 			// back with Convert.ToBoolean.
+			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
 			{
 				regSub.SetValue("useTrigger", System.Convert.ToString(compressionTrigger.Checked));
@@ -784,7 +790,7 @@ namespace WME
 		}
 		private void GetSettings(ref bool firstRun)
 		{
-			RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
 			{
 				bool useTrigger01 = System.Convert.ToBoolean(regSub.GetValue("useTrigger", System.Convert.ToString(false)));
@@ -805,7 +811,7 @@ namespace WME
 		}
 		private void GetFileDirs(ref string idir, ref string odir, ref string cdir, ref string log, ref string oFile)
 		{
-			RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software");
+			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
 			{
 				// These defaults apply whenever Setup has not stored a value. The folders are used

@@ -13,10 +13,6 @@ unix()
 
 [ "$1" = "//nologo" ] && shift
 case "$1" in
-"")
-	echo "Usage: cscript scriptname.vbs [arguments]"
-	exit 0
-	;;
 *wmcmd.vbs)
 	# The caller reads the encoder's priority once it has started, so it runs for a moment, as
 	# the real encoder does.

@@ -76,6 +76,21 @@ namespace WME.Tests
 		}
 
 		[Fact]
+		public void JobWhoseEncoderWritesNoOutputIsNotLoggedAndIsRetried()
+		{
+			Recording("News-A");
+			Directory.CreateDirectory(Path.Combine(inDir, "News-A.wmv"));
+			wme form = Open();
+			Click(form, "btnStart");
+			Assert.Empty(Logged());
+
+			Directory.Delete(Path.Combine(inDir, "News-A.wmv"), true);
+			Click(form, "btnStart");
+			Assert.Equal(new string[] { "News-A.wmv" }, Logged());
+			Assert.Equal("News-A", Out("News/News-A.wmv"));
+		}
+
+		[Fact]
 		public void WithoutSortByShowOutputsGoIntoTodaysFolder()
 		{
 			Recording("News-A");
@@ -94,6 +109,7 @@ namespace WME.Tests
 			File.WriteAllText(Path.Combine(inDir, "News-A.mpg"), "News-A");
 			File.WriteAllText(Path.Combine(inDir, "Film-B.Vprj"), "");
 			File.WriteAllText(Path.Combine(jobDir, "News-A.mpg.xml"), "<Airing><Title>Evening News</Title><Episode>Storm</Episode></Airing>");
+			File.WriteAllText(Path.Combine(jobDir, "Late-C.mpg.xml"), "<Airing><Title>Late Show</Title><Episode>One</Episode></Airing>");
 			wme form = Open();
 			Field<CheckBox>(form, "compressionTrigger").Checked = true;
 			Click(form, "btnStart");
@@ -101,6 +117,7 @@ namespace WME.Tests
 			Assert.Equal(new string[] { "News-A.wmv" }, Logged());
 			Assert.Equal("News-A", Out("News/News-A.wmv"));
 			Assert.False(File.Exists(Path.Combine(jobDir, "News-A.mpg.xml")));
+			Assert.True(File.Exists(Path.Combine(jobDir, "Late-C.mpg.xml")));
 		}
 
 		[Fact]
