@@ -293,12 +293,8 @@ namespace WME
 		/// </summary>
 		public void RunProgram()
 		{
-			DateTime rt = DateTime.Now;
-			string ST_DateToday = DateTime.Now.ToString("MM");
-			string ST_DateToday2 = DateTime.Now.ToString("dd");
-			string ST_DateToday3 = DateTime.Now.ToString("yyyy");
 			// The date folder name is month, day, then a four-digit year, with no separators.
-			string ST_DateToday01 = ST_DateToday + ST_DateToday2 + ST_DateToday3;
+			string ST_DateToday = DateTime.Now.ToString("MMddyyyy");
 
 			string idir = null;
 			string odir = null;
@@ -533,7 +529,7 @@ namespace WME
 				}
 				else
 				{
-					saveTVDir = odir + "\\" + ST_DateToday01;
+					saveTVDir = odir + "\\" + ST_DateToday;
 					new_file_wmv = saveTVDir + tempJobFile + inputExtension;
 					if (File.Exists(inputDir + "\\" + tempJobFile + inputExtension))
 					{
