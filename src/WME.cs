@@ -355,7 +355,7 @@ namespace WME
 
 			// The job list is taken from the job folder when the trigger option is on, and from
 			// the input folder otherwise.
-			GetDirs(ref ST_MpgList1, inputDir, "*" + scanPattern, 0);
+			GetFiles(ref ST_MpgList1, inputDir, "*" + scanPattern, 0);
 			foreach (string wmes in ST_MpgList1)
 			{
 				// Strip the pattern and the folder plus its separator to get the bare job name.
@@ -492,7 +492,7 @@ namespace WME
 			inputExtension = "." + outFile;
 
 			inputDir = idir;
-			GetDirs(ref ST_MpgList1, inputDir, "*" + scanPattern, 0);
+			GetFiles(ref ST_MpgList1, inputDir, "*" + scanPattern, 0);
 			foreach (string wmvs in ST_MpgList1)
 			{
 				tempJobFile = wmvs.Remove(wmvs.Length - inputExtension.Length, inputExtension.Length);
@@ -583,7 +583,7 @@ namespace WME
 					{
 						File.Delete(dir + "\\index.html");
 					}
-					GetDirs(ref ST_MpgList1, dir, "*" + scanPattern, 0);
+					GetFiles(ref ST_MpgList1, dir, "*" + scanPattern, 0);
 					if (ST_MpgList1.Count > 0)
 					{
 						File.Copy(ProgramFilesPath + @"TVIndexS.txt", dir + @"\index.html");
@@ -636,7 +636,7 @@ namespace WME
 						using (StreamWriter sw = File.AppendText(odir + @"\shows_index.html"))
 						{
 							sw.WriteLine("<a href=\"" + shortDir + "/index.html\">" + shortDir + @" - Show Listings</a><br>");
-							GetDirs(ref ST_MpgList1, dir, "*" + scanPattern, 0);
+							GetFiles(ref ST_MpgList1, dir, "*" + scanPattern, 0);
 							foreach (string TempDirForEach in ST_MpgList1)
 							{
 								string htmlFileName = TempDirForEach.Remove(TempDirForEach.Length -inputExtension.Length, inputExtension.Length);
@@ -678,7 +678,7 @@ namespace WME
 					// Job xml files are deleted only after all pages have been written, because
 					// those pages read show titles from them. Jobs not encoded yet keep theirs.
 					scanPattern = ".mpg.xml";
-					GetDirs(ref ST_MpgList1, cdir, "*" + scanPattern, 0);
+					GetFiles(ref ST_MpgList1, cdir, "*" + scanPattern, 0);
 					foreach (string wmes in ST_MpgList1)
 					{
 						if (doneJobs.Contains(wmes))
@@ -691,7 +691,7 @@ namespace WME
 				if (this.videoReDo.Checked == true)
 				{
 					scanPattern = "-Trimmed.mpg";
-					GetDirs(ref ST_MpgList1, idir, "*" + scanPattern, 0);
+					GetFiles(ref ST_MpgList1, idir, "*" + scanPattern, 0);
 					foreach (string wmes in ST_MpgList1)
 					{
 						File.Delete(wmes);
@@ -718,7 +718,7 @@ namespace WME
 		/// 30 are searched. Reparse points are not followed, which prevents loops through junctions
 		/// and links.
 		/// </summary>
-		private void GetDirs(ref ArrayList dirs, string sourceDir, string searchPattern, int recursionLevel)
+		private void GetFiles(ref ArrayList files, string sourceDir, string searchPattern, int recursionLevel)
 		{
 			const int maxRecursion = 30;
 
@@ -727,7 +727,7 @@ namespace WME
 				string[] fileNames = Directory.GetFiles(sourceDir, searchPattern);
 				foreach (string item in fileNames)
 				{
-					dirs.Add(item);
+					files.Add(item);
 				}
 
 				// Next, recurse for each directory, but only if we're not at an excluded directory.
@@ -737,7 +737,7 @@ namespace WME
 					FileAttributes attr = File.GetAttributes(dir);
 					if ((attr & FileAttributes.ReparsePoint) != FileAttributes.ReparsePoint)
 					{
-						GetDirs(ref dirs, dir, searchPattern, recursionLevel + 1);
+						GetFiles(ref files, dir, searchPattern, recursionLevel + 1);
 					}
 				}
 			}
