@@ -300,8 +300,8 @@ namespace WME
 			string odir = null;
 			string cdir = null;
 			string logDir = null;
-			string outFile = null;
-			GetFileDirs(ref idir, ref odir, ref cdir, ref logDir, ref outFile);
+			string outExt = null;
+			GetFileDirs(ref idir, ref odir, ref cdir, ref logDir, ref outExt);
 
 			// The timer is stopped while a run is in progress so a tick cannot start a second run.
 			// It is enabled again at the end of the run.
@@ -310,20 +310,20 @@ namespace WME
 				timer1.Enabled = false;
 			}
 
-			ArrayList ST_MpgList1 = new ArrayList();
+			ArrayList ST_FileList = new ArrayList();
 			// Jobs that are in the log. Only their job xml files are deleted at the end.
 			ArrayList doneJobs = new ArrayList();
 			string	 ST_Wmv_Name;
-			string   ST_Wmv_Dir;
+			string   ST_Mpg_Name;
 			string tempJobFile;
 			string strLogFile;
 			string Creator = null;
 			string TVEpisode = null;
-			string temp01;
+			string shortName;
 			string saveTVDir;
 			string new_file_wmv;
 			Boolean bProcessed = false;
-			Boolean bOK = false;
+			Boolean bLogged = false;
 
 			string inputExtension = null;
 			string inputDir = null;
@@ -355,15 +355,15 @@ namespace WME
 
 			// The job list is taken from the job folder when the trigger option is on, and from
 			// the input folder otherwise.
-			GetFiles(ref ST_MpgList1, inputDir, "*" + scanPattern, 0);
-			foreach (string wmes in ST_MpgList1)
+			GetFiles(ref ST_FileList, inputDir, "*" + scanPattern, 0);
+			foreach (string jobFile in ST_FileList)
 			{
 				// Strip the pattern and the folder plus its separator to get the bare job name.
 				// For example, "R:\TV\jobs\News-A.mpg.xml" with folder "R:\TV\jobs" gives
 				// "News-A".
-				tempJobFile = wmes.Remove(wmes.Length - scanPattern.Length, scanPattern.Length);
+				tempJobFile = jobFile.Remove(jobFile.Length - scanPattern.Length, scanPattern.Length);
 				tempJobFile = tempJobFile.Remove(0, inputDir.Length + 1);
-				AppendTextBox(wmes);
+				AppendTextBox(jobFile);
 
 				//
 				//Skip files already listed in the log
@@ -381,12 +381,12 @@ namespace WME
 						string logLine;
 						// Stop reading at the first matching log line. A match marks the job as
 						// already encoded.
-						while (((logLine = logReader.ReadLine()) != null) && (bOK == false))
+						while (((logLine = logReader.ReadLine()) != null) && (bLogged == false))
 						{
 							if (logLine == tempJobFile + ".wmv")
 							{
-								bOK = true;
-								doneJobs.Add(wmes);
+								bLogged = true;
+								doneJobs.Add(jobFile);
 							}
 						}
 					}
@@ -402,7 +402,7 @@ namespace WME
 				string pathVideoRed = @"C:\Program Files\VideoReDo\vp.vbs";
 
 
-				if ((this.videoReDo.Checked)&&(bOK == false))
+				if ((this.videoReDo.Checked)&&(bLogged == false))
 				{
 					videoReDoCommand = "//nologo \"" + pathVideoRed + "\" \"" + 
 						idir + "\\" + tempJobFile + ".VPrj\" \"" + idir + "\\" + tempJobFile + "-Trimmed.mpg\"";
@@ -424,11 +424,11 @@ namespace WME
 							    process.Kill();
 					    }
 					}
-					ST_Wmv_Dir = idir + "\\" + tempJobFile + "-Trimmed.mpg";
+					ST_Mpg_Name = idir + "\\" + tempJobFile + "-Trimmed.mpg";
 				}
 				else
 				{
-					ST_Wmv_Dir = idir + "\\" + tempJobFile + ".mpg";
+					ST_Mpg_Name = idir + "\\" + tempJobFile + ".mpg";
 				}
 
 				ST_Wmv_Name = idir + "\\" + tempJobFile + ".wmv";
@@ -441,14 +441,14 @@ namespace WME
 				// Encoding requires the original .mpg to exist, even when the trimmed copy is the
 				// one that gets encoded.
 				if (File.Exists(idir + "\\" + tempJobFile + inputExtension)&&
-					(bOK == false))
+					(bLogged == false))
 				{
 					//
 					//Encode file
 					//
 					AppendTextBox("Encoding file...");
 					commandLine = "\"" + ProgramFilesPath + "wmcmd.vbs\" " + 
-						"-input \"" + ST_Wmv_Dir +
+						"-input \"" + ST_Mpg_Name +
 						"\" -output \"" + ST_Wmv_Name +
 						"\" -loadprofile \"" + ProgramFilesPath + "tvshows.prx\"";
 					ProcessStartInfo startInfo = new ProcessStartInfo(@"c:\windows\system32\cscript.exe");
@@ -470,7 +470,7 @@ namespace WME
 					if ((process.ExitCode == 0) && File.Exists(ST_Wmv_Name))
 					{
 						bProcessed = true;
-						doneJobs.Add(wmes);
+						doneJobs.Add(jobFile);
 						StreamWriter logFile;
 						using (logFile = new StreamWriter(strLogFile, true))
 						{
@@ -480,20 +480,20 @@ namespace WME
 				}
 				else
 				{
-					bOK = false;
+					bLogged = false;
 					continue;
 				}
 			}
 
-			ST_MpgList1.Clear();
+			ST_FileList.Clear();
 
 			// "?" matches exactly one character. With "wmv", this finds names like "News-A.wmv".
-			scanPattern = "-?." + outFile;
-			inputExtension = "." + outFile;
+			scanPattern = "-?." + outExt;
+			inputExtension = "." + outExt;
 
 			inputDir = idir;
-			GetFiles(ref ST_MpgList1, inputDir, "*" + scanPattern, 0);
-			foreach (string wmvs in ST_MpgList1)
+			GetFiles(ref ST_FileList, inputDir, "*" + scanPattern, 0);
+			foreach (string wmvs in ST_FileList)
 			{
 				tempJobFile = wmvs.Remove(wmvs.Length - inputExtension.Length, inputExtension.Length);
 				// Only the folder is removed, not its separator, so the name keeps a leading
@@ -516,9 +516,9 @@ namespace WME
 				}
 				if (sortShow.Checked)
 				{
-					temp01 = tempJobFile.Remove(0,1);
-					temp01 = temp01.Remove(temp01.IndexOf("-"), temp01.Length - temp01.IndexOf("-"));
-					saveTVDir = odir + "\\" + temp01;
+					shortName = tempJobFile.Remove(0,1);
+					shortName = shortName.Remove(shortName.IndexOf("-"), shortName.Length - shortName.IndexOf("-"));
+					saveTVDir = odir + "\\" + shortName;
 					// tempJobFile still starts with a backslash, so this forms a path inside
 					// saveTVDir.
 					new_file_wmv = saveTVDir + tempJobFile + inputExtension;
@@ -546,12 +546,12 @@ namespace WME
 					// The player page starts as a copy of the template, then the file-specific
 					// tags are appended below it.
 					File.Copy(ProgramFilesPath + @"embedS.txt", saveTVDir + ST_ShortWmvName);
-					temp01 = tempJobFile.Remove(0,1);
+					shortName = tempJobFile.Remove(0,1);
 					using (StreamWriter sw = File.AppendText(saveTVDir + ST_ShortWmvName))
 					{
-						sw.WriteLine("<param name=\"FileName\" value=\"" + temp01 + ".wmv\">");
+						sw.WriteLine("<param name=\"FileName\" value=\"" + shortName + ".wmv\">");
 						sw.WriteLine("<embed type=\"application/x-mplayer2\" pluginspage=\"http://www.microsoft.com/Windows/MediaPlayer/\" src=\"" +
-							temp01 + ".wmv\" name=\"" + Creator + " - " + TVEpisode + "\" width=\"480\" height=\"360\" AutoStart=\"true\"" +
+							shortName + ".wmv\" name=\"" + Creator + " - " + TVEpisode + "\" width=\"480\" height=\"360\" AutoStart=\"true\"" +
 							"ShowDisplayr=\"true\" showControls=\"true\"^></embed>");
 						sw.WriteLine("</object>");
 						sw.WriteLine("</body>");
@@ -560,7 +560,7 @@ namespace WME
 				}
 			}
 
-			ST_MpgList1.Clear();
+			ST_FileList.Clear();
 
 			scanPattern = "-?.html";
 			inputExtension = ".html";
@@ -583,17 +583,17 @@ namespace WME
 					{
 						File.Delete(dir + "\\index.html");
 					}
-					GetFiles(ref ST_MpgList1, dir, "*" + scanPattern, 0);
-					if (ST_MpgList1.Count > 0)
+					GetFiles(ref ST_FileList, dir, "*" + scanPattern, 0);
+					if (ST_FileList.Count > 0)
 					{
 						File.Copy(ProgramFilesPath + @"TVIndexS.txt", dir + @"\index.html");
-						foreach (string TempDirForEach in ST_MpgList1)
+						foreach (string htmlPage in ST_FileList)
 						{
-							string htmlFileName = TempDirForEach.Remove(TempDirForEach.Length -inputExtension.Length, inputExtension.Length);
+							string htmlFileName = htmlPage.Remove(htmlPage.Length -inputExtension.Length, inputExtension.Length);
 							// LastIndexOf keeps the separator, so tempJobFile has the same
 							// leading-separator form used above.
 							tempJobFile = htmlFileName.Remove(0, htmlFileName.LastIndexOf(Path.DirectorySeparatorChar));
-							saveTVDir = TempDirForEach.Remove(TempDirForEach.LastIndexOf(Path.DirectorySeparatorChar), TempDirForEach.Length - TempDirForEach.LastIndexOf(Path.DirectorySeparatorChar));
+							saveTVDir = htmlPage.Remove(htmlPage.LastIndexOf(Path.DirectorySeparatorChar), htmlPage.Length - htmlPage.LastIndexOf(Path.DirectorySeparatorChar));
 							if (File.Exists(idir + tempJobFile + ".mpg.xml"))
 							{
 								GetXmlData(ref Creator, ref TVEpisode, idir, tempJobFile);
@@ -615,7 +615,7 @@ namespace WME
 							sw.WriteLine("</html>");
 						}
 					}
-					ST_MpgList1.Clear();
+					ST_FileList.Clear();
 				}
 
 				//
@@ -636,10 +636,10 @@ namespace WME
 						using (StreamWriter sw = File.AppendText(odir + @"\shows_index.html"))
 						{
 							sw.WriteLine("<a href=\"" + shortDir + "/index.html\">" + shortDir + @" - Show Listings</a><br>");
-							GetFiles(ref ST_MpgList1, dir, "*" + scanPattern, 0);
-							foreach (string TempDirForEach in ST_MpgList1)
+							GetFiles(ref ST_FileList, dir, "*" + scanPattern, 0);
+							foreach (string htmlPage in ST_FileList)
 							{
-								string htmlFileName = TempDirForEach.Remove(TempDirForEach.Length -inputExtension.Length, inputExtension.Length);
+								string htmlFileName = htmlPage.Remove(htmlPage.Length -inputExtension.Length, inputExtension.Length);
 								tempJobFile = htmlFileName.Remove(0, htmlFileName.LastIndexOf(Path.DirectorySeparatorChar));
 								shortDir = htmlFileName.Remove(htmlFileName.Length - tempJobFile.Length, tempJobFile.Length);
 								if (!shortDir.EndsWith("_vti_cnf"))
@@ -660,7 +660,7 @@ namespace WME
 									}
 								}
 							}
-							ST_MpgList1.Clear();
+							ST_FileList.Clear();
 						}
 					}
 				}
@@ -678,25 +678,25 @@ namespace WME
 					// Job xml files are deleted only after all pages have been written, because
 					// those pages read show titles from them. Jobs not encoded yet keep theirs.
 					scanPattern = ".mpg.xml";
-					GetFiles(ref ST_MpgList1, cdir, "*" + scanPattern, 0);
-					foreach (string wmes in ST_MpgList1)
+					GetFiles(ref ST_FileList, cdir, "*" + scanPattern, 0);
+					foreach (string jobFile in ST_FileList)
 					{
-						if (doneJobs.Contains(wmes))
-							File.Delete(wmes);
+						if (doneJobs.Contains(jobFile))
+							File.Delete(jobFile);
 					}
-					ST_MpgList1.Clear();
+					ST_FileList.Clear();
 				}
 
 				//Remove trimmed files if trim was performed
 				if (this.videoReDo.Checked == true)
 				{
 					scanPattern = "-Trimmed.mpg";
-					GetFiles(ref ST_MpgList1, idir, "*" + scanPattern, 0);
-					foreach (string wmes in ST_MpgList1)
+					GetFiles(ref ST_FileList, idir, "*" + scanPattern, 0);
+					foreach (string trimmedFile in ST_FileList)
 					{
-						File.Delete(wmes);
+						File.Delete(trimmedFile);
 					}
-					ST_MpgList1.Clear();
+					ST_FileList.Clear();
 				}
 			}
 			if (useTimer.Checked)
@@ -805,7 +805,7 @@ namespace WME
 				useTimer.Checked = useTimer01;
 			}
 		}
-		private void GetFileDirs(ref string idir, ref string odir, ref string cdir, ref string log, ref string oFile)
+		private void GetFileDirs(ref string idir, ref string odir, ref string cdir, ref string log, ref string outExt)
 		{
 			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
@@ -822,7 +822,7 @@ namespace WME
 				odir = outDir01;
 				cdir = jobDir01;
 				log = logDir01;
-				oFile = outFile01;
+				outExt = outFile01;
 			}
 		}
 		private void GetXmlData(ref string showTitle, ref string Episode, string directory, string filename)
