@@ -789,20 +789,14 @@ namespace WME
 			using(RegistryKey regSoft = Registry.CurrentUser.CreateSubKey("Software"))
 			using(RegistryKey regSub = regSoft.CreateSubKey("SageEncode"))
 			{
-				bool useTrigger01 = System.Convert.ToBoolean(regSub.GetValue("useTrigger", System.Convert.ToString(false)));
-				bool sortShow01 = System.Convert.ToBoolean(regSub.GetValue("sortShow", System.Convert.ToString(true)));
-				bool videoRedo01 = System.Convert.ToBoolean(regSub.GetValue("videoRedo", System.Convert.ToString(false)));
-				bool autoStart01 = System.Convert.ToBoolean(regSub.GetValue("autoStart", System.Convert.ToString(false)));
-				bool useTimer01 = System.Convert.ToBoolean(regSub.GetValue("useTimer", System.Convert.ToString(false)));
+				compressionTrigger.Checked = System.Convert.ToBoolean(regSub.GetValue("useTrigger", System.Convert.ToString(false)));
+				sortShow.Checked = System.Convert.ToBoolean(regSub.GetValue("sortShow", System.Convert.ToString(true)));
+				videoReDo.Checked = System.Convert.ToBoolean(regSub.GetValue("videoRedo", System.Convert.ToString(false)));
+				autoRun.Checked = System.Convert.ToBoolean(regSub.GetValue("autoStart", System.Convert.ToString(false)));
+				useTimer.Checked = System.Convert.ToBoolean(regSub.GetValue("useTimer", System.Convert.ToString(false)));
 				// firstRun stays true until something writes "firstRun" to the key. Until then,
 				// Start and Auto Run stay disabled.
 				firstRun = System.Convert.ToBoolean(regSub.GetValue("firstRun", System.Convert.ToString(true)));
-
-				compressionTrigger.Checked = useTrigger01;
-				sortShow.Checked = sortShow01;
-				videoReDo.Checked = videoRedo01;
-				autoRun.Checked = autoStart01;
-				useTimer.Checked = useTimer01;
 			}
 		}
 		private void GetFileDirs(ref string idir, ref string odir, ref string cdir, ref string log, ref string outExt)
@@ -812,17 +806,11 @@ namespace WME
 			{
 				// These defaults apply whenever Setup has not stored a value. The folders are used
 				// without a trailing separator.
-				string inDir01 = Convert.ToString(regSub.GetValue("inDir", "R:\\TV"));
-				string outDir01 = Convert.ToString(regSub.GetValue("outDir", "L:"));
-				string logDir01 = Convert.ToString(regSub.GetValue("logDir", "L:"));
-				string jobDir01 = Convert.ToString(regSub.GetValue("jobDir", "R:\\TV\\jobs"));
-				string outFile01 = Convert.ToString(regSub.GetValue("outExt", "wmv"));
-				
-				idir = inDir01;
-				odir = outDir01;
-				cdir = jobDir01;
-				log = logDir01;
-				outExt = outFile01;
+				idir = Convert.ToString(regSub.GetValue("inDir", "R:\\TV"));
+				odir = Convert.ToString(regSub.GetValue("outDir", "L:"));
+				log = Convert.ToString(regSub.GetValue("logDir", "L:"));
+				cdir = Convert.ToString(regSub.GetValue("jobDir", "R:\\TV\\jobs"));
+				outExt = Convert.ToString(regSub.GetValue("outExt", "wmv"));
 			}
 		}
 		private void GetXmlData(ref string showTitle, ref string Episode, string directory, string filename)
